@@ -1,0 +1,7 @@
+namespace CustomRenderer
+{
+    public class MasterDetailPage1MasterMenuItem
+    {
+        public string Title { get; set; }
+    }
+}

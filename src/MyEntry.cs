@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace CustomRenderer
+{
+    // Drawn by its renderer in the Android head.
+    public class MyEntry : Entry
+    {
+    }
+}
