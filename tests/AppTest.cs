@@ -75,6 +75,7 @@ namespace CustomRenderer.Tests
             ((TapGestureRecognizer)label.GestureRecognizers[0]).SendTapped(label);
         }
 
-        protected static string Url(WebView web) => ((UrlWebViewSource)web.Source).Url;
+        // The address in the first web view below root.
+        protected static string Url(Element root) => ((UrlWebViewSource)Find<WebView>(root, w => true).Source).Url;
     }
 }

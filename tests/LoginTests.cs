@@ -25,6 +25,7 @@ namespace CustomRenderer.Tests
             Preferences.Set("key_Privacy", "");
             Start();
             Assert.IsType<PagePrivacy>(Top);
+            Assert.Equal("http://www.vendor.example/Privacy.html", Url(Top));
             Click(Top, "同意");
             Assert.IsType<Login>(Top);
             Assert.NotEqual("", Preferences.Get("key_Privacy", ""));
@@ -77,7 +78,7 @@ namespace CustomRenderer.Tests
             Start();
             Page login = Top;
             LogIn(login, "无此公司", "张三", "123456");
-            LogIn(login, "测试公司", "李四", "123456");
+            LogIn(login, "测试公司", "王五", "123456");
             LogIn(login, "测试公司", "张三", "654321");
             LogIn(login, "测试公司", "张三", "123456");
             ServerUnreachable();
@@ -98,9 +99,10 @@ namespace CustomRenderer.Tests
         [Fact]
         public void LoginWithAutoLoginLogsInAtTheNextStart()
         {
-            Server.MarkPaid("测试公司", "张三");
+            Server.AddAccount("测试公司", "李四", "654321");
+            Server.MarkPaid("测试公司", "李四");
             Start();
-            LogIn(Top, "测试公司", "张三", "123456", autoLogin: true);
+            LogIn(Top, "测试公司", "李四", "654321", autoLogin: true);
             Start();
             Assert.IsType<MasterDetailPage1>(Top);
             Assert.IsType<Login>(Application.Current.MainPage.Navigation.NavigationStack[0]);
@@ -112,7 +114,7 @@ namespace CustomRenderer.Tests
             Start();
             Page login = Top;
             Tap(login, "未注册？立即注册");
-            Assert.Equal("http://www.cloudstock.example/WapApp/UserReg.aspx", Url(Find<WebView>(Top, w => true)));
+            Assert.Equal("http://www.cloudstock.example/WapApp/UserReg.aspx", Url(Top));
             Assert.Equal("免费注册", Top.Title);
             Click(login, "免费注册");
             Assert.IsType<UserReg>(Top);
@@ -124,9 +126,9 @@ namespace CustomRenderer.Tests
             Assert.Empty(PopupNavigation.Instance.PopupStack);
 
             Tap(login, "用户协议");
-            Assert.Equal(("用户协议", "http://www.vendor.example/ServiceAgreement.html"), (Top.Title, Url(Find<WebView>(Top, w => true))));
+            Assert.Equal(("用户协议", "http://www.vendor.example/ServiceAgreement.html"), (Top.Title, Url(Top)));
             Tap(login, "隐私政策");
-            Assert.Equal(("隐私政策", "http://www.vendor.example/Privacy.html"), (Top.Title, Url(Find<WebView>(Top, w => true))));
+            Assert.Equal(("隐私政策", "http://www.vendor.example/Privacy.html"), (Top.Title, Url(Top)));
         }
     }
 }

@@ -43,7 +43,7 @@ namespace CustomRenderer.Tests
             Page detail = Detail(Main());
             HybridWebView web = detail.FindByName<HybridWebView>("myWeb");
             var activity = detail.FindByName<ActivityIndicator>("myActivity");
-            Assert.Equal(("测试公司", HomeUrl), (detail.Title, Url(web)));
+            Assert.Equal(("测试公司", HomeUrl), (detail.Title, Url(detail)));
             Assert.True(activity.IsRunning && !web.IsVisible);
             ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, HomeUrl, WebNavigationResult.Success));
             Assert.True(!activity.IsRunning && !activity.IsVisible && web.IsVisible);
@@ -77,7 +77,7 @@ namespace CustomRenderer.Tests
             Assert.StartsWith("kill process", Host.Actions.Last());
 
             Select("隐私政策");
-            Assert.Equal("http://www.cloudstock.example/Privacy.html", Url(Find<WebView>(Top, w => true)));
+            Assert.Equal("http://www.cloudstock.example/Privacy.html", Url(Top));
             Preferences.Set("key_SavePass", "True");
             Select("切换用户");
             Assert.IsType<Login>(Top);
@@ -139,7 +139,7 @@ namespace CustomRenderer.Tests
             var home = new Home();
             app.MainPage.Navigation.PushAsync(home);
             HybridWebView web = Web(home, "hybridWebView");
-            Assert.Equal("https://www.shopweb.example/webjs.html", Url(web));
+            Assert.Equal("https://www.shopweb.example/webjs.html", Url(home));
 
             Click(home, "扫码");
             MobileBarcodeScanner.CodeInFront = "6901234567890";
