@@ -38,7 +38,7 @@ namespace CustomRenderer
                 {
                     if (await DisplayAlert("提示", "软件有升级更新，是否下载新版本", "立即下载" ,"暂不升级"))
                     {
-                        Device.OpenUri(new System.Uri("http://www.vendor.example/yunjxc.apk"));
+                        Device.OpenUri(new System.Uri("https://www.vendor.example/yunjxc.apk"));
                     }
                 }
             }
@@ -62,15 +62,15 @@ namespace CustomRenderer
             }
             Preferences.Set("key_Url",entryCoName.Text.Trim());
             Preferences.Set("key_UserName", entryUser.Text.Trim());
-            Preferences.Set("key_PassWrod", entryPass.Text.Trim());
+            Preferences.Set("key_PassWrod", mySwitch.IsToggled ? entryPass.Text.Trim() : "");
             myActivity.IsRunning = true;
             FunClass fc = new FunClass();
-            string urlStr = Application.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/GetLogin?CoName=" + entryCoName.Text.Trim() + "&UserName=" + entryUser.Text.Trim() + "&UserPass=" + fc.GetMD5(entryPass.Text.Trim()).ToLower();
+            string urlStr = Application.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/GetLogin?CoName=" + Uri.EscapeDataString(entryCoName.Text.Trim()) + "&UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + fc.GetMD5(entryPass.Text.Trim()).ToLower();
             string str = fc.Get(urlStr);
             if (str.IndexOf("登录成功") > -1)
             {                
                 Preferences.Set("key_SavePass", mySwitch.IsToggled.ToString());
-                string urlstr =Application.Current.Properties["JxcURL"]?.ToString() + "/WapApp/Home.aspx?CoName=" + entryCoName.Text.Trim() + "&UserName=" + entryUser.Text.Trim() + "&UserPass=" + fc.GetMD5(entryPass.Text.Trim()).ToLower();
+                string urlstr =Application.Current.Properties["JxcURL"]?.ToString() + "/WapApp/Home.aspx?CoName=" + Uri.EscapeDataString(entryCoName.Text.Trim()) + "&UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + fc.GetMD5(entryPass.Text.Trim()).ToLower();
                 Application.Current.Properties["AppHomeUrl"] = urlstr;
                 Application.Current.Properties["AppCoName"] = entryCoName.Text.Trim();
                 Navigation.PushAsync(new MasterDetailPage1());

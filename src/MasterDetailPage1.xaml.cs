@@ -53,7 +53,7 @@ namespace CustomRenderer
                     if (ver.IndexOf("V2.0") == -1 && ver.Length <= 100)
                     {
                         if (await DisplayAlert("提示", "软件有升级更新，是否下载新版本", "立即下载", "暂不升级"))
-                            Device.OpenUri(new Uri("http://www.cloudstock.example/yunjxc.apk"));
+                            Device.OpenUri(new Uri("https://www.cloudstock.example/yunjxc.apk"));
                     }
                     else
                         await DisplayAlert("升级更新", "已是最新版本", "确定");

@@ -47,7 +47,7 @@ namespace CustomRenderer.Tests
             Server.Version = "V2.1";
             Host.AcceptAlerts = true;
             Start();
-            Assert.Equal(new[] { "alert 提示: 软件有升级更新，是否下载新版本", "open http://www.vendor.example/yunjxc.apk" }, Host.Actions);
+            Assert.Equal(new[] { "alert 提示: 软件有升级更新，是否下载新版本", "open https://www.vendor.example/yunjxc.apk" }, Host.Actions);
 
             Host.Actions.Clear();
             Host.AcceptAlerts = false;
@@ -92,8 +92,8 @@ namespace CustomRenderer.Tests
             LogIn(login, " 测试公司 ", "张三", "123456");
             Assert.IsType<MasterDetailPage1>(Top);
             Assert.Equal("测试公司", Application.Current.Properties["AppCoName"]);
-            Assert.Equal("http://www.cloudstock.example/WapApp/Home.aspx?CoName=测试公司&UserName=张三&UserPass=e10adc3949ba59abbe56e057f20f883e", Application.Current.Properties["AppHomeUrl"]);
-            Assert.Equal(new[] { "测试公司", "张三", "123456", "False" }, new[] { "key_Url", "key_UserName", "key_PassWrod", "key_SavePass" }.Select(k => Preferences.Get(k, null)));
+            Assert.Equal("http://www.cloudstock.example/WapApp/Home.aspx?CoName=%E6%B5%8B%E8%AF%95%E5%85%AC%E5%8F%B8&UserName=%E5%BC%A0%E4%B8%89&UserPass=e10adc3949ba59abbe56e057f20f883e", Application.Current.Properties["AppHomeUrl"]);
+            Assert.Equal(new[] { "测试公司", "张三", "", "False" }, new[] { "key_Url", "key_UserName", "key_PassWrod", "key_SavePass" }.Select(k => Preferences.Get(k, null)));
         }
 
         [Fact]

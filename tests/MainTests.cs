@@ -73,7 +73,7 @@ namespace CustomRenderer.Tests
             Select("检查新版本");
             Select("退出程序");
             Assert.Equal(new[] { "popup PageAbout", "popup PageContact", "alert 升级更新: 已是最新版本", "alert 云进销存: 确定退出程序吗?",
-                "alert 提示: 软件有升级更新，是否下载新版本", "open http://www.cloudstock.example/yunjxc.apk", "alert 云进销存: 确定退出程序吗?" }, Host.Actions.Take(7));
+                "alert 提示: 软件有升级更新，是否下载新版本", "open https://www.cloudstock.example/yunjxc.apk", "alert 云进销存: 确定退出程序吗?" }, Host.Actions.Take(7));
             Assert.StartsWith("kill process", Host.Actions.Last());
 
             Select("隐私政策");

@@ -41,7 +41,7 @@ namespace CustomRenderer.Views
             {
                 try
                 {
-                    Device.OpenUri(new Uri(url));
+                    Device.OpenUri(new Uri(e.Url));
                     // Step back so the embedded view leaves the map page once it has been handed
                     // to an outside app.
                     hybridWebView.GoBack();
