@@ -32,8 +32,8 @@ namespace CustomRenderer
             else
             {
                 FunClass fc = new FunClass();
-                string usrl = Application.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/AppVersion";
-                string str = fc.Get(usrl);
+                string url = Application.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/AppVersion";
+                string str = fc.Get(url);
                 if (str.IndexOf("V2.0")==-1 && str.Length <= 100)
                 {
                     if (await DisplayAlert("提示", "软件有升级更新，是否下载新版本", "立即下载" ,"暂不升级"))
@@ -70,8 +70,8 @@ namespace CustomRenderer
             if (str.IndexOf("登录成功") > -1)
             {                
                 Preferences.Set("key_SavePass", mySwitch.IsToggled.ToString());
-                string urlstr =Application.Current.Properties["JxcURL"]?.ToString() + "/WapApp/Home.aspx?CoName=" + Uri.EscapeDataString(entryCoName.Text.Trim()) + "&UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + fc.GetMD5(entryPass.Text.Trim()).ToLower();
-                Application.Current.Properties["AppHomeUrl"] = urlstr;
+                string homeUrl =Application.Current.Properties["JxcURL"]?.ToString() + "/WapApp/Home.aspx?CoName=" + Uri.EscapeDataString(entryCoName.Text.Trim()) + "&UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + fc.GetMD5(entryPass.Text.Trim()).ToLower();
+                Application.Current.Properties["AppHomeUrl"] = homeUrl;
                 Application.Current.Properties["AppCoName"] = entryCoName.Text.Trim();
                 Navigation.PushAsync(new MasterDetailPage1());
             }
