@@ -45,16 +45,13 @@ namespace CustomRenderer
             }
             if (Str.StartsWith("androidamap://", StringComparison.InvariantCultureIgnoreCase))
             {
-                string AppUrl = Str;
-                Device.OpenUri(new Uri(AppUrl));
+                Device.OpenUri(new Uri(Str));
             }
             // Any string containing "CoID" (case-sensitive) opens the map marker page, and then
             // the qrcode switch is skipped for it.
             if (Str.IndexOf("CoID") > -1)
             {
-                string AppUrl;
-             
-                AppUrl = App.Current.Properties["JxcURL"]?.ToString() + "/WapApp/Client/MapMarker.aspx?" + Str;
+                string AppUrl = App.Current.Properties["JxcURL"]?.ToString() + "/WapApp/Client/MapMarker.aspx?" + Str;
                 Device.OpenUri(new Uri(AppUrl));
 
             }
