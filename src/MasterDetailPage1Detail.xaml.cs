@@ -88,7 +88,7 @@ namespace CustomRenderer
             myWeb.Eval("SetQRCode('111111112222222')");
         }
 
-        private void hybridWebView_Navigated(object sender, WebNavigatedEventArgs e)
+        private void myWeb_Navigated(object sender, WebNavigatedEventArgs e)
         {
             //Hide loader when the WebView displays the HTML.
             if (myWeb.IsVisible == false)
