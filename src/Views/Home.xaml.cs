@@ -66,7 +66,7 @@ namespace CustomRenderer.Views
         }
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            var scanner = new ZXing.Mobile.MobileBarcodeScanner();
+            var scanner = new MobileBarcodeScanner();
             var result = await scanner.Scan();
 
             // A null result means the scan ended without a barcode.
